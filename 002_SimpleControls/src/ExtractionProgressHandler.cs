@@ -1,0 +1,7 @@
+namespace SimpleControls
+{
+    /// <summary>
+    /// Event signature used to report progress while archive contents are being extracted.
+    /// </summary>
+    public delegate void ExtractionProgressHandler(object sender, ExtractionProgressEventArgs e);
+}

@@ -1,0 +1,6 @@
+using System.Security.Cryptography;
+
+
+namespace SimpleControls.SimpleCrypto
+{
+}
