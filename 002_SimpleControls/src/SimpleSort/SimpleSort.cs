@@ -25,72 +25,15 @@ namespace SimpleControls.SimpleSort
 		/// <param name="j">position of item to set</param>
 		/// <param name="temp">The object that the position i points to is set to this</param>
 		void Set(System.Collections.IList list, int j, object temp);
+
+		/// <summary>
+		/// Copy the value at position i to position j
+		/// list[j] set to list[i]
+		/// </summary>
+		void Set(System.Collections.IList list, int j, int i);
 		
 
 		object Max(System.Collections.IList list);
-	}
-
-	public class SwapSorter : SortAlg, ISwap {
-		protected System.Collections.IComparer Comparer;
-		protected ISwap Swapper;
-
-		public SwapSorter(System.Collections.IComparer comparer, ISwap swapper) {
-			Comparer = comparer;
-			Swapper = swapper;
-		}
-
-		public SwapSorter() {
-			Comparer = null;
-			Swapper = this;
-		}
-
-		/// <summary>
-		/// Swap the values at two given points
-		/// list[j] set to list[i] and vica versa
-		/// </summary>
-		/// <param name="list">Should be either an ArrayList or a generic List</param>
-		/// <param name="i">position of first items</param>
-		/// <param name="j">position of second items</param>
-		public virtual void Swap(System.Collections.IList list, int i, int j) {
-			object temp = list[i];
-			list[i] = list[j];
-			list[j] = temp;
-		}
-
-		/// <summary>
-		/// Set a new value index position that has been assigned to a temporary object
-		/// list[j] set to temp
-		/// </summary>
-		/// <param name="list">Should be either an ArrayList or a generic List</param>
-		/// <param name="j">position of item to set</param>
-		/// <param name="temp">The object that the position i points to is set to this</param>
-		public virtual void Set(System.Collections.IList list, int j, object temp) {
-			list[j] = temp;
-		}
-
-		/// <summary>
-		/// Given a non-empty list of objects, Max returnes the   
-		/// object with a maximal value in that list.             
-		/// Should be either an ArrayList or a generic List
-		/// </summary>
-		public virtual object Max(System.Collections.IList list) {
-			if(list.Count==0)
-				throw new ArgumentException();
-			object maxval = list[0];
-			for (int j=1; j<list.Count; j++) {
-				if(Comparer.Compare(list[j], maxval)>0)
-					maxval = list[j];
-			}
-			return maxval;
-		}
-
-		#region SortAlg Members
-
-		public virtual void Sort(IList list)
-		{
-		}
-
-		#endregion
 	}
 
 	public class HeapSort : SwapSorter {

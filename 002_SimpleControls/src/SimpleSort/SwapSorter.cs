@@ -7,7 +7,7 @@ namespace SimpleControls.SimpleSort
   /// Abstract base class for developing sorting algorithms
   /// that use swap operations. 
   /// </summary>
-  public abstract class SwapSorter : ISorter 
+  public abstract class SwapSorter : ISorter, SortAlg
   {
     /// <summary>
     /// Both fields are non-null from construction on, because the constructors and property setters
@@ -69,6 +69,27 @@ namespace SimpleControls.SimpleSort
       }
     }
 
+    /// <summary>
+    /// Given a non-empty list of objects, Max returnes the   
+    /// object with a maximal value in that list.             
+    /// Should be either an ArrayList or a generic List
+    /// </summary>
+    public virtual object Max(IList list)
+    {
+      return Max(list, comparer);
+    }
+
+    internal static object Max(IList list, IComparer comparer)
+    {
+      if(list.Count==0)
+        throw new ArgumentException();
+      object maxval = list[0];
+      for (int j=1; j<list.Count; j++) {
+        if(comparer.Compare(list[j], maxval)>0)
+          maxval = list[j];
+      }
+      return maxval;
+    }
   }
 
   /// <summary>
@@ -92,6 +113,11 @@ namespace SimpleControls.SimpleSort
     public void Set(IList array, int left, object obj)
     {
       array[left] = obj;
+    }
+
+    public object Max(IList array)
+    {
+      return SwapSorter.Max(array, new ComparableComparer());
     }
   }
 
