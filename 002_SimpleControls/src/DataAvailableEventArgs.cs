@@ -5,4 +5,8 @@ namespace SimpleControls
     /// event.
     /// </summary>
     public delegate void DataAvailableHandler(object sender, DataAvailableEventArgs e);
+
+    public class DataAvailableEventArgs : System.EventArgs
+    {
+    }
 }

@@ -5,4 +5,8 @@ namespace SimpleControls
     /// continue.
     /// </summary>
     public delegate void PasswordRequiredHandler(object sender, PasswordRequiredEventArgs e);
+
+    public class PasswordRequiredEventArgs : System.EventArgs
+    {
+    }
 }

@@ -1,0 +1,9 @@
+namespace SimpleControls.Web
+{
+    /// <summary>
+    /// One group of a list bar, held by ListBarGroupCollection.
+    /// </summary>
+    public class ListBarGroup
+    {
+    }
+}
