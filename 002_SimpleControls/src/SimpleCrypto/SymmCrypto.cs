@@ -195,8 +195,8 @@ namespace SimpleControls.SimpleCrypto
         {
             if (Source != null && Key != null && Source.Length != 0 && Key.Length != 0)
             {
-                string TempStr = Decrypt(Convert.ToBase64String(Source));
-                return Encoding.ASCII.GetBytes(TempStr);
+                string TempStr = Decrypt(Encoding.ASCII.GetString(Source));
+                return Convert.FromBase64String(TempStr);
             }
             else
             {
