@@ -13,11 +13,11 @@ namespace SimpleControls.SimpleSort
         { }
         /// <summary>
         /// Each pass compares even pairs (0,1),(2,3)… and then odd pairs (1,2),(3,4)…. A list of 5
-        /// gets 2 passes, and lists of 0 or 1 item get none.
+        /// gets 3 passes, and lists of 0 or 1 item get none.
         /// </summary>
         public override void Sort(IList list)
         {
-            for (int pass = 0; pass < list.Count / 2; pass++)
+            for (int pass = 0; pass < (list.Count + 1) / 2; pass++)
             {
                 for (int i = 0; i + 1 < list.Count; i += 2)
                 {

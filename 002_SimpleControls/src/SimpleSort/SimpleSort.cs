@@ -185,7 +185,7 @@ namespace SimpleControls.SimpleSort
 			// Each pass sorts the rows first, then the columns.
 			for (int l = 0; l < log; l++) 
 			{
-				for (int m = 0; m < cols/2; m++) 
+				for (int m = 0; m < (cols + 1)/2; m++) 
 				{
 					for (i = 0; i < rows; i++) 
 					{
@@ -208,7 +208,7 @@ namespace SimpleControls.SimpleSort
 					}
 				}
 			}
-			for (i = 0; i < cols/2; i++) 
+			for (i = 0; i < (cols + 1)/2; i++) 
 			{
 				for (int j = 0; j < rows; j++) 
 				{
