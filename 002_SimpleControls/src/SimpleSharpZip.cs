@@ -969,7 +969,7 @@ namespace SimpleControls
 		/// <param name="gzFileName"></param>
 		public static void UnGZip( string gzFileName )
 		{
-			UnGZip( gzFileName, Path.GetFileNameWithoutExtension(gzFileName) );
+			UnGZip( gzFileName, Path.ChangeExtension(gzFileName, null) );
 		}
 
 
@@ -1074,7 +1074,7 @@ namespace SimpleControls
 		/// <param name="bz2FileName"></param>
 		public static void UnBZip2( string bz2FileName )
 		{
-			UnBZip2( bz2FileName, Path.GetFileNameWithoutExtension(bz2FileName) );
+			UnBZip2( bz2FileName, Path.ChangeExtension(bz2FileName, null) );
 		}
 
 
