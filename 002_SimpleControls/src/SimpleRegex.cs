@@ -66,7 +66,8 @@ namespace SimpleControls
             if (string.IsNullOrEmpty(val)) return false;
             Regex reg1 = new Regex(REGEX_CURRENCY);
             double ret;
-            return (reg1.IsMatch(val) && double.TryParse(val, out ret));
+            // double.TryParse takes no "$", so the number is parsed without it.
+            return (reg1.IsMatch(val) && double.TryParse(val.Replace("$", ""), out ret));
         }
         public static bool IsDateYMD(string val)
         {
