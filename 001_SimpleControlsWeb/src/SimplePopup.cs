@@ -2,6 +2,8 @@ using System;
 using System.Web;
 using System.Web.UI;
 
+[assembly: WebResource("SimpleControls.Web.SimplePopup.popup.js", "text/javascript")]
+
 namespace SimpleControls.Web
 {
     [System.Web.UI.ToolboxDataAttribute("<{0}:SimplePopup runat=server></{0}:SimplePopup>")]
