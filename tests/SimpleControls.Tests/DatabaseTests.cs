@@ -33,6 +33,7 @@ namespace SimpleControls.Tests
                 new[] { _db.GetParameter("LOW", 100), _db.GetParameter("HIGH", 199) });
             Assert.Equal(new[] { 100 }, adults.Rows.Cast<DataRow>().Select(r => (int)r["ID"]));
             Assert.Equal(2, _db.ExecQueryEx("SELECT * FROM PERSON WHERE ID BETWEEN 100 AND 199").Tables[0].Rows.Count);
+            Assert.Equal(1, _db.ExecQueryEx("SELECT * FROM PERSON WHERE ID = @ID", new[] { _db.GetParameter("ID", 101) }).Tables[0].Rows.Count);
             Assert.True(_db.GetMaxId("PERSON", "ID") >= 101UL);
             Assert.Equal(0UL, _db.GetMaxId("EMPTY_TABLE", "ID"));
             Assert.Equal("null", _db.GetDbString((object)DBNull.Value));
@@ -52,7 +53,7 @@ namespace SimpleControls.Tests
                 Assert.Equal(ConnectionState.Open, cn.State);
                 cn.Close();
 
-                using (DbDataReader reader = _db.ExecReader("SELECT 7 FROM RDB$DATABASE", cn))
+                using (DbDataReader reader = _db.ExecReader("SELECT 7 FROM RDB$DATABASE WHERE 1 = @ONE", new[] { _db.GetParameter("ONE", 1) }, cn))
                 {
                     Assert.True(reader.Read());
                     Assert.Equal(7, reader.GetInt32(0));
