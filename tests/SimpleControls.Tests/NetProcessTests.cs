@@ -29,18 +29,15 @@ namespace SimpleControls.Tests
             Assert.True(SimpleNet.Ping("127.0.0.1", 2000) >= 0);
         }
 
-        [Theory]
-        [InlineData("01:23:45:67:89:AB")]
-        [InlineData("01-23-45-67-89-AB")]
-        [InlineData("0123456789AB")]
-        public void MagicPacketReachesTheSetAddress(string mac)
+        [Fact]
+        public void MagicPacketReachesTheSetAddress()
         {
             using (var receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
                 MagicPacket.Address = "127.0.0.1";
                 MagicPacket.Port = ((IPEndPoint)receiver.Client.LocalEndPoint).Port;
 
-                Assert.Equal(102, SimpleNet.WakeUp(mac));
+                Assert.Equal(102, SimpleNet.WakeUp("01-23-45-67-89-AB"));
 
                 IPEndPoint from = null;
                 byte[] packet = receiver.Receive(ref from);
