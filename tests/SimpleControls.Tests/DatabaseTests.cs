@@ -158,6 +158,23 @@ namespace SimpleControls.Tests
         }
 
         [Fact]
+        public void ChangedKeyMovesTheRowWhenKeyUpdatable()
+        {
+            var table = new DbTable(_db, "PERSON") { KeyUpdatable = true };
+            table.BeginTransaction();
+            table.Delete("ID IN (270, 271)");
+            table.Insert(Person(270, "Moved", 1));
+            table.CommitTransaction();
+            DataRow row = table.SelectRow(new Hashtable { { "ID", 270 } });
+            row["ID"] = 271;
+            table.BeginTransaction();
+            table.Update(row);
+            table.CommitTransaction();
+            Assert.Null(table.SelectRow(new Hashtable { { "ID", 270 } }));
+            Assert.Equal("Moved", table.SelectRow(new Hashtable { { "ID", 271 } })["NAME"]);
+        }
+
+        [Fact]
         public void NewAndClearedRows()
         {
             var table = new DbTable(_db, "PERSON");

@@ -588,7 +588,7 @@ namespace SimpleControls.SimpleDatabase
                 if (sql.Length > 0) sql.Remove(sql.Length - 1, 1);
                 sql.Append(" WHERE ");
 
-                BuildWhere(row, sql, _cm, DataRowVersion.Current);
+                BuildWhere(row, sql, _cm, _keyUpdatable ? DataRowVersion.Original : DataRowVersion.Current);
                 string q = sql.ToString();
                 _cm.CommandText = q;
 
