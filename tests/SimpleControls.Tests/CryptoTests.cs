@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using SimpleControls.SimpleCrypto;
@@ -18,6 +19,7 @@ namespace SimpleControls.Tests
             string secret = crypto.Encrypt("Hello, SimpleControls");
             Assert.NotEqual("Hello, SimpleControls", secret);
             Assert.Equal("Hello, SimpleControls", crypto.Decrypt(secret));
+            Assert.Equal("Zürich ½ €", crypto.Decrypt(crypto.Encrypt("Zürich ½ €")));
         }
 
         [Fact]
@@ -52,6 +54,8 @@ namespace SimpleControls.Tests
             Assert.Equal("kAFQmDzST7DWlj99KOF/cg==", crypto.HashBase64("abc"));
             Assert.Equal("kAFQmDzST7DWlj99KOF/cg==", crypto.DecryptToHashBase64(crypto.Encrypt("abc")));
             Assert.Equal(16, crypto.Hash("abc").Length);
+            // Every digest byte, also those above 127, stands in the hash string.
+            Assert.Equal(MD5.Create().ComputeHash(Encoding.ASCII.GetBytes("abc")), crypto.Hash("abc").Select(c => (byte)c).ToArray());
 
             string key = SymmCrypto.GetStrongKeyInString(16);
             Assert.Matches("^[0-9A-F]{32}$", key);

@@ -118,6 +118,8 @@ namespace SimpleControls.SimpleCrypto
         }
         private byte[] GetLegalIV(string Vector, int ivLength)
         {
+            if (Vector == null)
+                Vector = "";
             if (Vector.Length > ivLength)
             {
                 return System.Text.Encoding.ASCII.GetBytes(Vector.Substring(0, ivLength));
@@ -149,14 +151,16 @@ namespace SimpleControls.SimpleCrypto
         {
             if (Source != null && Key != null && Source.Length != 0 && Key.Length != 0)
             {
-                byte[] TextBuffer = Encoding.ASCII.GetBytes(Source);
+                byte[] TextBuffer = Encoding.UTF8.GetBytes(Source);
                 MemoryStream buff = new MemoryStream();
                 cryptoService.Key = GetLegalKey(Key);
                 cryptoService.IV = GetLegalIV(Vector, cryptoService.IV.Length);
-                CryptoStream StreamClass = new CryptoStream(buff, cryptoService.CreateEncryptor(), CryptoStreamMode.Write);
-                StreamClass.Write(TextBuffer, 0, TextBuffer.Length);
-                StreamClass.FlushFinalBlock();
-                return Convert.ToBase64String(buff.GetBuffer(), 0, (int)(buff.Length));
+                using (CryptoStream StreamClass = new CryptoStream(buff, cryptoService.CreateEncryptor(), CryptoStreamMode.Write))
+                {
+                    StreamClass.Write(TextBuffer, 0, TextBuffer.Length);
+                    StreamClass.FlushFinalBlock();
+                    return Convert.ToBase64String(buff.GetBuffer(), 0, (int)(buff.Length));
+                }
             }
             else
             {
@@ -169,24 +173,24 @@ namespace SimpleControls.SimpleCrypto
         public string DecryptToHashBase64(string Source)
         {
             MD5CryptoServiceProvider hash = new MD5CryptoServiceProvider();
-            return Convert.ToBase64String(hash.ComputeHash(Encoding.ASCII.GetBytes(Decrypt(Source))));
+            return Convert.ToBase64String(hash.ComputeHash(Encoding.UTF8.GetBytes(Decrypt(Source))));
         }
         public string DecryptToHash(string Source)
         {
             MD5CryptoServiceProvider hash = new MD5CryptoServiceProvider();
-            return Encoding.ASCII.GetString(hash.ComputeHash(Encoding.ASCII.GetBytes(Decrypt(Source))));
+            return Encoding.GetEncoding("iso-8859-1").GetString(hash.ComputeHash(Encoding.UTF8.GetBytes(Decrypt(Source))));
         }
 
         public string Hash(string Source)
         {
             MD5CryptoServiceProvider hash = new MD5CryptoServiceProvider();
-            return Encoding.ASCII.GetString(hash.ComputeHash(Encoding.ASCII.GetBytes(Source)));
+            return Encoding.GetEncoding("iso-8859-1").GetString(hash.ComputeHash(Encoding.UTF8.GetBytes(Source)));
         }
 
         public string HashBase64(string Source)
         {
             MD5CryptoServiceProvider hash = new MD5CryptoServiceProvider();
-            return Convert.ToBase64String(hash.ComputeHash(Encoding.ASCII.GetBytes(Source)));
+            return Convert.ToBase64String(hash.ComputeHash(Encoding.UTF8.GetBytes(Source)));
         }
         #endregion
         #region "Decrypt"
@@ -217,8 +221,8 @@ namespace SimpleControls.SimpleCrypto
             cryptoService.Key = GetLegalKey(Key);
             cryptoService.IV = GetLegalIV(Vector, cryptoService.IV.Length); 
             CryptoStream StreamClass = new CryptoStream(buff, cryptoService.CreateDecryptor(), CryptoStreamMode.Read);
-            StreamReader SR = new StreamReader(StreamClass);
-            return SR.ReadToEnd();
+            using (StreamReader SR = new StreamReader(StreamClass))
+                return SR.ReadToEnd();
 
         }
 
