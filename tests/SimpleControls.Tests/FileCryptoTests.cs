@@ -48,6 +48,14 @@ namespace SimpleControls.Tests
             FileCrypto.Decrypt("k", encrypted, out header, decrypted);
             Assert.Null(header);
             Assert.Equal("stream data", Encoding.UTF8.GetString(decrypted.ToArray()));
+
+            // A source stream is encrypted from where it stands.
+            source.Position = 7;
+            encrypted = new MemoryStream();
+            FileCrypto.Encrypt("k", source, null, encrypted);
+            decrypted = new MemoryStream();
+            FileCrypto.Decrypt("k", encrypted, out header, decrypted);
+            Assert.Equal("data", Encoding.UTF8.GetString(decrypted.ToArray()));
         }
 
         [Fact]

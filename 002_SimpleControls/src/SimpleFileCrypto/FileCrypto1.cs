@@ -145,7 +145,7 @@ namespace SimpleControls.SimpleFileCrypto
 				// 解密文件头
 				string headerKey=GetHeaderKey( tag );
 				headerBytes=new byte[tag.HeaderLength];
-				sourceStream.Read( headerBytes,0,headerBytes.Length );
+				ReadFully( sourceStream, headerBytes );
 				header=DecryptHeader( headerKey, headerBytes );
 			}
 			else
@@ -154,7 +154,7 @@ namespace SimpleControls.SimpleFileCrypto
 			if( tag.ContentLength>0 )
 			{
 				contentBytes=new byte[tag.ContentLength];
-				sourceStream.Read( contentBytes, 0, contentBytes.Length );
+				ReadFully( sourceStream, contentBytes );
 				byte[] buf=DecryptContent( key, contentBytes );
 				destStream.Write( buf, 0, buf.Length );
 			}
@@ -200,7 +200,7 @@ namespace SimpleControls.SimpleFileCrypto
 			{
 				string headerKey=GetHeaderKey( tag );
 				headerBytes=new byte[tag.HeaderLength];
-				sourceStream.Read( headerBytes,0,headerBytes.Length );
+				ReadFully( sourceStream, headerBytes );
 				header=DecryptHeader( headerKey, headerBytes );
 			}
 			return header;
@@ -318,9 +318,21 @@ namespace SimpleControls.SimpleFileCrypto
 		{
 			if( sourceStream==null )
 				return null;
-			byte[] buf=new byte[sourceStream.Length];
-			sourceStream.Read( buf, 0, buf.Length );
+			byte[] buf=new byte[sourceStream.Length-sourceStream.Position];
+			ReadFully( sourceStream, buf );
 			return SimpleSharpZip.Zip( buf, (string)key );
+		}
+
+
+		/// <summary>
+		/// Reads until buf is full or the stream ends, since one Read call may return fewer bytes.
+		/// </summary>
+		/// <param name="stream"></param>
+		/// <param name="buf"></param>
+		private static void ReadFully( Stream stream,byte[] buf )
+		{
+			for( int read=0,n=1; read<buf.Length && n>0; read+=n )
+				n=stream.Read( buf, read, buf.Length-read );
 		}
 
 
