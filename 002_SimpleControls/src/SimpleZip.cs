@@ -39,9 +39,10 @@ namespace SimpleControls
                 // stream must be seekable and must fit in memory.
                 byte[] bInput = new byte[inStream.Length];
                 inStream.Position = 0;
-                // A single Read call is assumed to fill the buffer; a stream that returns fewer
-                // bytes would leave the tail as zeros.
-                inStream.Read(bInput, 0, bInput.Length);
+                // A single Read call may return fewer bytes, so reading goes on until the buffer
+                // is full or the stream ends.
+                for (int read = 0, n = 1; read < bInput.Length && n > 0; read += n)
+                    n = inStream.Read(bInput, read, bInput.Length - read);
 
                 zip.Write(bInput, 0, bInput.Length);
                 // Closing writes the gzip footer; outMs is incomplete until this line runs, and
@@ -193,7 +194,8 @@ namespace SimpleControls
 
                 byte[] bInput = new byte[inStream.Length];
                 inStream.Position = 0;
-                inStream.Read(bInput, 0, bInput.Length);
+                for (int read = 0, n = 1; read < bInput.Length && n > 0; read += n)
+                    n = inStream.Read(bInput, read, bInput.Length - read);
 
                 zip.Write(bInput, 0, bInput.Length);
                 // Closing flushes the final deflate block; outMs stays open because leaveOpen is

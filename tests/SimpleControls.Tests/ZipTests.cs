@@ -108,6 +108,16 @@ namespace SimpleControls.Tests
             var df = (MemoryStream)SimpleZip.UnDeflate(SimpleZip.Deflate(new MemoryStream(data)));
             Assert.Equal(data, df.ToArray());
             Assert.ThrowsAny<Exception>(() => SimpleZip.UnGZip(data));
+
+            // A stream may return fewer bytes than asked for in one Read.
+            Assert.Equal(data, ((MemoryStream)SimpleZip.UnGZip(SimpleZip.GZip(new ShortReads(data)))).ToArray());
+            Assert.Equal(data, ((MemoryStream)SimpleZip.UnDeflate(SimpleZip.Deflate(new ShortReads(data)))).ToArray());
+        }
+
+        class ShortReads : MemoryStream
+        {
+            public ShortReads(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) { return base.Read(buffer, offset, Math.Min(count, 5)); }
         }
     }
 }
