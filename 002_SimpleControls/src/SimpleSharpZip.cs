@@ -365,6 +365,9 @@ namespace SimpleControls
 						file=Path.Combine( path, RemovePathRoot(entry.Name) );
 					else
 						file=Path.Combine( path, entry.Name );
+					// 条目不得写到目标目录之外
+					if( !(Path.GetFullPath(file)+Path.DirectorySeparatorChar).StartsWith( Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar)+Path.DirectorySeparatorChar ) )
+						throw new InvalidDataException();
 					if( entry.IsDirectory )
 					{
 						// 创建目录
@@ -734,7 +737,7 @@ namespace SimpleControls
 				if( password!=null )
 					zis.Password=password;
 				ZipEntry entry=zis.GetNextEntry();
-				if( entry.Name!=MEMORY_ENTRY )
+				if( entry==null || entry.Name!=MEMORY_ENTRY )
 					throw new InvalidDataException();
 				byte[] buf=new byte[BUF_SIZE];
 				ms=new MemoryStream();
@@ -986,15 +989,21 @@ namespace SimpleControls
 			FileStream fs=File.Create(outputFileName);
 			int size=BUF_SIZE;
 			byte[] buf=new byte[size];
-			while( true )
+			try
 			{
-				size=s.Read( buf, 0, size );
-				if( size<=0 )
-					break;
-				fs.Write( buf, 0, size );
+				while( true )
+				{
+					size=s.Read( buf, 0, size );
+					if( size<=0 )
+						break;
+					fs.Write( buf, 0, size );
+				}
 			}
-			fs.Close();
-			s.Close();
+			finally
+			{
+				fs.Close();
+				s.Close();
+			}
 		}
 
 
@@ -1091,15 +1100,21 @@ namespace SimpleControls
 			FileStream fs=File.Create(outputFileName);
 			int size=BUF_SIZE;
 			byte[] buf=new byte[size];
-			while( true )
+			try
 			{
-				size=s.Read( buf, 0, size );
-				if( size<=0 )
-					break;
-				fs.Write( buf, 0, size );
+				while( true )
+				{
+					size=s.Read( buf, 0, size );
+					if( size<=0 )
+						break;
+					fs.Write( buf, 0, size );
+				}
 			}
-			fs.Close();
-			s.Close();
+			finally
+			{
+				fs.Close();
+				s.Close();
+			}
 		}
 
 		#endregion
