@@ -41,7 +41,7 @@ namespace SimpleControls
 
             for (int i = 0; i < list.Count; i++)
             {
-                int j = rr.Next(0, list.Count);
+                int j = rr.Next(i, list.Count);
                 SwapListValue(list, i, j);
             }
 
@@ -58,7 +58,7 @@ namespace SimpleControls
 
             for (int i = 0; i < list.Count; i++)
             {
-                int j = rr.Next(0, list.Count);
+                int j = rr.Next(i, list.Count);
                 SwapListValue(list, i, j);
             }
 
@@ -78,9 +78,11 @@ namespace SimpleControls
 
             for (int i = 0; i < list.Count; i++)
             {
-                rngProvider.GetNonZeroBytes(rngbytes);
-                int nextInt = (rngbytes[0] << 24) | (rngbytes[1] << 16) | (rngbytes[2] << 8) | rngbytes[3];
-                int j = nextInt % list.Count;
+                // Each item swaps with one of the items not yet placed (Fisher-Yates), picked from
+                // 31 random bits.
+                rngProvider.GetBytes(rngbytes);
+                int nextInt = ((rngbytes[0] & 0x7F) << 24) | (rngbytes[1] << 16) | (rngbytes[2] << 8) | rngbytes[3];
+                int j = i + nextInt % (list.Count - i);
 
                 if (j < 0)
                     j = j * -1;
@@ -89,6 +91,7 @@ namespace SimpleControls
                 list[i] = list[j];
                 list[j] = tmp;                
             }
+            rngProvider.Dispose();
 
             return list;
         }

@@ -61,6 +61,24 @@ namespace SimpleControls.Tests
             Assert.Same(one, SimpleShuffle.Shuffle(one));
         }
 
+        [Fact]
+        public void EveryOrderIsEquallyLikely()
+        {
+            var seeded = new System.Collections.Generic.Dictionary<string, int>();
+            var crypto = new System.Collections.Generic.Dictionary<string, int>();
+            for (int seed = 0; seed < 60000; seed++)
+            {
+                string a = string.Join("", SimpleShuffle.GetRandomShuffleList(3, seed));
+                string b = string.Join("", SimpleShuffle.GetRNGCryptoShuffleList(3));
+                seeded[a] = seeded.TryGetValue(a, out int n) ? n + 1 : 1;
+                crypto[b] = crypto.TryGetValue(b, out int m) ? m + 1 : 1;
+            }
+            // Each of the 6 orders comes up 10000 times give or take about 1%; a biased shuffle
+            // gives some 4/27 and others 5/27 of the time.
+            Assert.Equal(6, seeded.Count);
+            Assert.All(seeded.Values.Concat(crypto.Values), count => Assert.InRange(count, 9400, 10600));
+        }
+
         enum Color { Red, Green }
 
         [Fact]
