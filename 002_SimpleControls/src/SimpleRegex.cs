@@ -22,8 +22,8 @@ namespace SimpleControls
         /// </summary>
         private const string REGEX_DATEYMD = @"^\s*((\d{4})|(\d{2}))([-./])(\d{1,2})\4(\d{1,2})\s*$";
         private const string REGEX_DATEYM = @"^\s*((\d{4})|(\d{2}))([-./])(\d{1,2})\s*$";
-        private const string REGEX_TIMEHHMM = @"([0-1]\d|2[0-3]):([0-5]\d)";
-        private const string REGEX_TIMEHHMMSS = @"([0-1]\d|2[0-3]):([0-5]\d):([0-5]\d)";
+        private const string REGEX_TIMEHHMM = @"^\s*([0-1]\d|2[0-3]):([0-5]\d)\s*$";
+        private const string REGEX_TIMEHHMMSS = @"^\s*([0-1]\d|2[0-3]):([0-5]\d):([0-5]\d)\s*$";
 
         public static bool IsEmail(string email)
         {
@@ -145,6 +145,7 @@ namespace SimpleControls
         }
         public static bool IsDateTimeYMDHM(string val)
         {
+            if (string.IsNullOrEmpty(val)) return false;
             // Date and time must be split by exactly one space. Two spaces make three parts and
             // the check fails.
             string[] strs = val.Split(' ');
@@ -164,6 +165,7 @@ namespace SimpleControls
         }
         public static bool IsDateTimeYMDHMS(string val)
         {
+            if (string.IsNullOrEmpty(val)) return false;
             string[] strs = val.Split(' ');
             if (strs == null || strs.Length != 2)
             {

@@ -23,6 +23,8 @@ namespace SimpleControls.Tests
             Assert.False(SimpleRegex.IsTimeHM("24:00"));
             Assert.True(SimpleRegex.IsTimeHMS("00:00:59"));
             Assert.False(SimpleRegex.IsTimeHMS("00:60:00"));
+            Assert.False(SimpleRegex.IsTimeHM("123:45"));
+            Assert.False(SimpleRegex.IsTimeHMS("12:30:456"));
         }
 
         [Fact]
