@@ -68,6 +68,11 @@ namespace SimpleControls.Tests
 
             Assert.Equal(new ArrayList { 9, 7, 3, 1 }, list);
             Assert.True(swapper.Swaps > 0);
+
+            // Items need not be IComparable when a comparer is plugged in.
+            var pairs = new ArrayList { new KeyValuePair<int, string>(2, "b"), new KeyValuePair<int, string>(1, "a") };
+            new DoubleStorageMergeSort(Comparer<KeyValuePair<int, string>>.Create((x, y) => x.Key.CompareTo(y.Key)), new DefaultSwap()).Sort(pairs);
+            Assert.Equal("a", ((KeyValuePair<int, string>)pairs[0]).Value);
         }
 
         [Fact]

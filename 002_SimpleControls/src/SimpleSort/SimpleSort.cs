@@ -91,7 +91,7 @@ namespace SimpleControls.SimpleSort
 
         public override void Sort(IList list)
 		{
-		    object[] scratch = new IComparable[list.Count];
+		    object[] scratch = new object[list.Count];
 			Sort(list, 0, list.Count - 1, scratch);
 	    }
 
