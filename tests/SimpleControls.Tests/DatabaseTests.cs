@@ -63,6 +63,10 @@ namespace SimpleControls.Tests
 
             DbCommand cm = _db.GetCommand();
             Assert.Equal(ConnectionState.Open, cm.Connection.State);
+            Assert.Equal(300, cm.CommandTimeout);
+            // One command serves several calls, each with its own parameters.
+            Assert.Equal(1, _db.ExecScalar("SELECT 1 FROM RDB$DATABASE WHERE 1 = @ONE", new[] { _db.GetParameter("ONE", 1) }, cm));
+            Assert.Equal(2, _db.ExecScalar("SELECT 2 FROM RDB$DATABASE WHERE 2 = @ONE", new[] { _db.GetParameter("ONE", 2) }, cm));
             _db.CloseConnection(cm);
             Assert.Equal(ConnectionState.Closed, cm.Connection.State);
         }
@@ -189,6 +193,22 @@ namespace SimpleControls.Tests
             table.ClearDataRow(row, false);
             Assert.Equal(DBNull.Value, row["NAME"]);
             Assert.Equal(0, row["AGE"]);
+        }
+
+        [Fact]
+        public void FieldsAreFoundByNameAfterTheListChanges()
+        {
+            DbFieldCollection fields = new DbTable(_db, "PERSON").Fields;
+            DbField id = fields["ID"], name = fields["NAME"], age = fields["AGE"];
+            fields.Remove(id);
+            Assert.Same(age, fields["AGE"]);
+            fields.Insert(0, id);
+            Assert.Same(name, fields["NAME"]);
+            Assert.Same(age, fields["AGE"]);
+            fields.Clear();
+            fields.Add(age);
+            Assert.Same(age, fields["AGE"]);
+            Assert.Null(fields["ID"]);
         }
 
         [Fact]

@@ -27,11 +27,10 @@ namespace SimpleControls.SimpleDatabase
         public DbTypes DbType { get { return _dbType; } }
 
         /// <summary>
-        /// CommandTimeout is in seconds in ADO.NET, so these values are 300000 s and 30000 s, not
-        /// milliseconds.
+        /// CommandTimeout is in seconds in ADO.NET: 300 s by default, at least 30 s.
         /// </summary>
-        const int DefaultCommandTimeout = 300000;
-        const int MinCommandTimeout = 30000;
+        const int DefaultCommandTimeout = 300;
+        const int MinCommandTimeout = 30;
 
         string _connectionString;
         public string ConnectionString { get { return _connectionString; } }
@@ -46,7 +45,7 @@ namespace SimpleControls.SimpleDatabase
         public int CommandTimeOut
         {
             get { return _commandTimeOut; }
-            // Values at or below the minimum, including zero and negatives, are raised to 30000.
+            // Values at or below the minimum, including zero and negatives, are raised to 30.
             // So zero can never be used for "wait without limit".
             set { _commandTimeOut = value <= Db.MinCommandTimeout ? Db.MinCommandTimeout : value; }
         }
@@ -488,10 +487,16 @@ namespace SimpleControls.SimpleDatabase
 
         public DbDataReader ExecReader(string sql, DbParameter[] p, DbConnection cn)
         {
-            // The connection is never closed here, because the returned reader still needs it. The
-            // caller must close the reader and the connection.
+            // The connection is left open here, because the returned reader still needs it. The
+            // caller must close the reader and the connection. Only a failure closes a connection
+            // that this method opened.
+            bool isConnected = false;
+
             if (cn.State == ConnectionState.Closed)
+            {
                 cn.Open();
+                isConnected = true;
+            }
 
             DbDataReader dr = null;
 
@@ -506,6 +511,8 @@ namespace SimpleControls.SimpleDatabase
             }
             catch (Exception ex)
             {
+                if (isConnected)
+                    cn.Close();
                 throw ex;
             }
 
@@ -995,6 +1002,9 @@ namespace SimpleControls.SimpleDatabase
         {
             if (p == null)
                 return;
+
+            // The command takes exactly p, also when it is reused from an earlier call.
+            cm.Parameters.Clear();
 
             // Clones are added instead of the caller's objects. A DbParameter can belong to only
             // one command's collection, so this lets one array be reused across calls.

@@ -5,7 +5,8 @@ namespace SimpleControls.SimpleDatabase
 {
     /// <summary>
     /// Keeps fields in list order and also finds them by FieldName through a name-to-index table
-    /// kept up to date by the OnInsert, OnRemove and OnSet hooks.
+    /// kept up to date by the OnInsert, OnRemove and OnSet hooks, and rebuilt after every insert,
+    /// remove and clear, because these move the later fields.
     /// </summary>
     public class DbFieldCollection : CollectionBase
     {
@@ -82,10 +83,31 @@ namespace SimpleControls.SimpleDatabase
         {
             DbField oldDbField = (DbField)oldValue;
             DbField newDbField = (DbField)newValue;
-            // The old name is removed first, so replacing a field with one of the same name does
-            // not throw as a duplicate key.
-            _nameToIndex.Remove(oldDbField.FieldName);
-            _nameToIndex.Add(newDbField.FieldName, index);
+            // A new name is added before the old one goes, so a name taken by another field throws
+            // with the table unchanged. The same name keeps its index.
+            if (oldDbField.FieldName != newDbField.FieldName)
+            {
+                _nameToIndex.Add(newDbField.FieldName, index);
+                _nameToIndex.Remove(oldDbField.FieldName);
+            }
+        }
+        protected override void OnInsertComplete(int index, Object value)
+        {
+            Reindex();
+        }
+        protected override void OnRemoveComplete(int index, Object value)
+        {
+            Reindex();
+        }
+        protected override void OnClearComplete()
+        {
+            Reindex();
+        }
+        private void Reindex()
+        {
+            _nameToIndex.Clear();
+            for (int i = 0; i < List.Count; i++)
+                _nameToIndex.Add(((DbField)List[i]).FieldName, i);
         }
     }
 }

@@ -100,15 +100,18 @@ namespace SimpleControls.SimpleDatabase
         {
             int hvalue = (_db.ConnectionString + _tableName).GetHashCode();
 			
-            if (mSchemaTables.ContainsKey(hvalue))
+            lock (mSchemaTables)
             {
-                return mSchemaTables[hvalue];
-            }
-            else
-            {
-                DataTable schemaTable = _db.GetSchemaTable(_tableName);
-                mSchemaTables.Add(hvalue, schemaTable);
-                return schemaTable;
+                if (mSchemaTables.ContainsKey(hvalue))
+                {
+                    return mSchemaTables[hvalue];
+                }
+                else
+                {
+                    DataTable schemaTable = _db.GetSchemaTable(_tableName);
+                    mSchemaTables.Add(hvalue, schemaTable);
+                    return schemaTable;
+                }
             }
 
         }
