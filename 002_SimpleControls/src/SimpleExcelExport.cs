@@ -62,16 +62,17 @@ namespace SimpleControls
         public static void Export(object data,
             string fileName, string[] headerArray, string[] hiddenFieldsArray, string caption, int customHeaderRows)
         {
+            StreamWriter sw = null;
             try
             {
                 DataTable dt = GetTable(data);
                 if (dt == null)
                     throw new ApplicationException("No data found");
 
-                StreamWriter sw = new StreamWriter(fileName, false, Encoding.Unicode);
+                sw = new StreamWriter(fileName, false, Encoding.Unicode);
 
                 sw.WriteLine("<html><head>");
-                sw.WriteLine("<META http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">");
+                sw.WriteLine("<META http-equiv=\"Content-Type\" content=\"text/html; charset=utf-16\">");
                 sw.WriteLine("</head><body>");
                 //style definition
                 sw.WriteLine("<style>\n<!--");
@@ -109,55 +110,54 @@ namespace SimpleControls
 
                 if (!string.IsNullOrEmpty(caption))
                 {
-                    sw.WriteLine(string.Format("<tr><td colspan='{0}' class=\"sheader\">{1}</td></tr>", cols.Count - hidden.Count, caption));
+                    sw.WriteLine(string.Format("<tr><td colspan='{0}' class=\"sheader\">{1}</td></tr>", cols.Count - hidden.Count, WebUtility.HtmlEncode(caption)));
                 }
 
                 //nie stosowanie własnych opisów nagłówków
-                if (customHeaderRows < 1)
-                {
-                    //Title row
-                    sw.WriteLine("<tr>");
-                    for (int i = 0; i < dt.Columns.Count; i++)
-                        //jeśli kolumna nie jest hidden, to wyświetl ją 
-                        if (!hidden.ContainsKey(dt.Columns[i].ColumnName.ToUpper()))
+                bool titleRow = customHeaderRows < 1;
+                //Column classes are set for every export, the title row only without custom header rows.
+                //Title row
+                if (titleRow) sw.WriteLine("<tr>");
+                for (int i = 0; i < dt.Columns.Count; i++)
+                    //jeśli kolumna nie jest hidden, to wyświetl ją 
+                    if (!hidden.ContainsKey(dt.Columns[i].ColumnName.ToUpper()))
+                    {
+                        string hdr = string.Empty;
+
+                        switch (dt.Columns[i].DataType.ToString())
                         {
-                            string hdr = string.Empty;
-
-                            switch (dt.Columns[i].DataType.ToString())
-                            {
-                                case "System.Char":
-                                case "System.String":
-                                    classes[i] = "stext";
-                                    break;
-                                case "System.DateTime":
-                                    classes[i] = "sdate";
-                                    break;
-                                case "System.Float":
-                                case "System.Double":
-                                case "System.Decimal":
-                                    classes[i] = "snum";
-                                    break;
-                                case "System.Int16":
-                                case "System.Int32":
-                                case "System.Int64":
-                                case "System.UInt16":
-                                case "System.UInt32":
-                                case "System.UInt64":
-                                    classes[i] = "sint";
-                                    break;
-                                default:
-                                    classes[i] = string.Empty;
-                                    break;
-                            }
-
-                            if (headerArray.Length > i)
-                                hdr = headerArray[i];
-                            if (string.IsNullOrEmpty(hdr))
-                                hdr = WebUtility.HtmlEncode(dt.Columns[i].ColumnName.ToUpper());
-                            sw.WriteLine("\t<td class=\"sheader\">" + hdr + "</td>");
+                            case "System.Char":
+                            case "System.String":
+                                classes[i] = "stext";
+                                break;
+                            case "System.DateTime":
+                                classes[i] = "sdate";
+                                break;
+                            case "System.Single":
+                            case "System.Double":
+                            case "System.Decimal":
+                                classes[i] = "snum";
+                                break;
+                            case "System.Int16":
+                            case "System.Int32":
+                            case "System.Int64":
+                            case "System.UInt16":
+                            case "System.UInt32":
+                            case "System.UInt64":
+                                classes[i] = "sint";
+                                break;
+                            default:
+                                classes[i] = string.Empty;
+                                break;
                         }
-                    sw.WriteLine("</tr>");
-                }
+
+                        if (headerArray.Length > i)
+                            hdr = WebUtility.HtmlEncode(headerArray[i]);
+                        if (string.IsNullOrEmpty(hdr))
+                            hdr = WebUtility.HtmlEncode(dt.Columns[i].ColumnName.ToUpper());
+                        if (titleRow) sw.WriteLine("\t<td class=\"sheader\">" + hdr + "</td>");
+                    }
+                if (titleRow) sw.WriteLine("</tr>");
 
                 for (int idxRecord = 0; idxRecord < dt.Rows.Count; idxRecord++)
                 {
@@ -228,6 +228,11 @@ namespace SimpleControls
             catch (Exception ex)
             {
                 throw ex;
+            }
+            finally
+            {
+                if (sw != null)
+                    sw.Close();
             }
         }
         protected static DataTable GetTable(object data)

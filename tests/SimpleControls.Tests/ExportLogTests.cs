@@ -50,6 +50,7 @@ namespace SimpleControls.Tests
             string html = File.ReadAllText(file, Encoding.Unicode);
             Assert.Contains("<td class=\"sheader\">Ann &lt;&amp;&gt;</td>", html);
             Assert.DoesNotContain("NAME", html);
+            Assert.Contains("<td class=\"stext\" >Bob</td>", html);
 
             var set = new DataSet();
             set.Tables.Add(table);
