@@ -63,9 +63,9 @@ namespace SimpleControls
             string searchKey = key ?? string.Empty;
             XmlNodeList nodes;
             if (_nsmgr == null)
-                nodes = _xmlRoot.SelectNodes("//add");
+                nodes = _xmlRoot.SelectNodes("add");
             else
-                nodes = _xmlRoot.SelectNodes("//x:add", _nsmgr);
+                nodes = _xmlRoot.SelectNodes("x:add", _nsmgr);
 
             foreach (XmlNode node in nodes)
             {

@@ -62,6 +62,11 @@ namespace SimpleControls.Tests
             Assert.True(settings.SetValue("a", null));
             Assert.Null(new SimpleAppSettings(file).GetValue("a"));
             Assert.True(settings.RemoveKey("never-there"));
+
+            // Keys of other sections are not appSettings keys.
+            string mixed = _temp.File("mixed.config");
+            File.WriteAllText(mixed, "<configuration><other><add key=\"a\" value=\"other\" /></other><appSettings /></configuration>");
+            Assert.Null(new SimpleAppSettings(mixed).GetValue("a"));
         }
 
         [Fact]
