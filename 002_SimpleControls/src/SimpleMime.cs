@@ -17,13 +17,13 @@ namespace SimpleControls
         /// </summary>
         [DllImport("urlmon.dll", CharSet = CharSet.Auto)]
         private static extern UInt32 FindMimeFromData(
-            UInt32 pBC,
+            IntPtr pBC,
             [MarshalAs(UnmanagedType.LPStr)] string pwzUrl,
             [MarshalAs(UnmanagedType.LPArray)] byte[] pBuffer,
             UInt32 cbSize,
             [MarshalAs(UnmanagedType.LPStr)] string pwzMimeProposed,
             UInt32 dwMimeFlags,
-            out UInt32 ppwzMimeOut,
+            out IntPtr ppwzMimeOut,
             UInt32 dwReserverd
         );
 
@@ -51,11 +51,11 @@ namespace SimpleControls
             }
             try
             {
-                UInt32 mimetype;
-                FindMimeFromData(0, null, buffer, 256, null, 0, out mimetype, 0);
+                IntPtr mimetype;
+                FindMimeFromData(IntPtr.Zero, null, buffer, 256, null, 0, out mimetype, 0);
                 // The string is copied into managed memory before the native buffer is freed, so
                 // the pointer must not be used after FreeCoTaskMem.
-                System.IntPtr mimeTypePtr = new IntPtr(mimetype);
+                System.IntPtr mimeTypePtr = mimetype;
                 string mime = Marshal.PtrToStringUni(mimeTypePtr);
                 Marshal.FreeCoTaskMem(mimeTypePtr);
 

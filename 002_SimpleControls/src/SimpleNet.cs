@@ -24,6 +24,10 @@ namespace SimpleControls
             {
                 return false;
             }
+            finally
+            {
+                client.Close();
+            }
         }
 
         public static long Ping(string hostNameOrAddress)
@@ -38,8 +42,9 @@ namespace SimpleControls
         /// </summary>
         public static long Ping(string hostNameOrAddress, int timeout)
         {
-            Ping pingSender = new Ping();
-            PingReply reply = pingSender.Send(hostNameOrAddress, timeout);
+            PingReply reply;
+            using (Ping pingSender = new Ping())
+                reply = pingSender.Send(hostNameOrAddress, timeout);
             if (reply.Status == IPStatus.Success)
             {
                 return reply.RoundtripTime;
@@ -69,9 +74,13 @@ namespace SimpleControls
             }
         }
 
+        /// <summary>
+        /// Text that does not parse as an IP address returns false.
+        /// </summary>
         public static bool IsPublicIPAddress(string ipString)
         {
-            return (!IsPrivateIPAddress(ipString));
+            IPAddress ip = null;
+            return IPAddress.TryParse(ipString, out ip) && IsPublicIPAddress(ip);
         }
         /// <summary>
         /// Text that does not parse as an IP address returns false.
@@ -84,7 +93,7 @@ namespace SimpleControls
 
         public static bool IsPublicIPAddress(IPAddress ip)
         {
-            return (!IsPrivateIPAddress(ip));
+            return (ip != null && !IsPrivateIPAddress(ip));
         }
 
         /// <summary>
@@ -101,6 +110,10 @@ namespace SimpleControls
 
             // IPアドレスをネットワークバイト（ビッグエンディアン）でバイト配列に格納
             byte[] addressBytes = ip.GetAddressBytes();
+
+            // IPv6: loopback, link-local, site-local and unique local (fc00::/7)
+            if (ip.AddressFamily == AddressFamily.InterNetworkV6)
+                return IPAddress.IsLoopback(ip) || ip.IsIPv6LinkLocal || ip.IsIPv6SiteLocal || (addressBytes[0] & 0xFE) == 0xFC;
 
             // プライベートIPアドレスの定義に従ってチェックする
             switch (addressBytes[0])

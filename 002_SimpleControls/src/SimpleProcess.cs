@@ -70,6 +70,7 @@ namespace SimpleControls
         proc.StartInfo.Verb = "Open";
         proc.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
         proc.Start();
+        proc.Dispose();
       }
     }
   }

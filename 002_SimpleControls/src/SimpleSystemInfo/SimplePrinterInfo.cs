@@ -837,11 +837,10 @@ namespace SimpleControls.SimpleSystemInfo
 			try
 			{
 			
-				//Open printer handle (with default access)
+				//Open printer handle (with all access)
 				PRINTER_DEFAULTS defaults = new PRINTER_DEFAULTS();
-				// Normal access, not all access, so that opening works without administrator
-				// rights.
-				defaults.DesiredAccess = PRINTER_NORMAL_ACCESS;
+				// All access: SetPrinter at level 2 below needs PRINTER_ACCESS_ADMINISTER.
+				defaults.DesiredAccess = PRINTER_ALL_ACCESS;
 				
 				bool returnValue = false;
 				
@@ -881,12 +880,15 @@ namespace SimpleControls.SimpleSystemInfo
 				//SetPrinter fails if security info is passed
 				printerInfo2.pSecurityDescriptor = IntPtr.Zero;
 					
-				//Marshall back, save
-				Marshal.StructureToPtr(printerInfo2, pAddr, true);
+				//Marshall back, save. The old strings point into the GetPrinter buffer, so they are
+				//not freed here; the new copies are freed after SetPrinter.
+				Marshal.StructureToPtr(printerInfo2, pAddr, false);
 				
-				// The SetPrinter result is not checked; the return value reflects only whether the
-				// dialog ended with OK.
 				returnValue = SetPrinter(hPrinter, 2, pAddr, 0);
+				Marshal.DestroyStructure(pAddr, typeof(PRINTER_INFO_2));
+
+				if(!returnValue)
+					throw new Win32Exception(Marshal.GetLastWin32Error());
 
                 return ret == IDOK;
 			}
@@ -918,6 +920,9 @@ namespace SimpleControls.SimpleSystemInfo
         public static Availability GetPrinterAvailability(string printerName)
         {
             ManagementObject printer = GetPrinterObject(printerName);
+            // Re-reads the printer, because the collection keeps the first query's values.
+            if (printer != null)
+                printer.Get();
             return GetPrinterAvailability(printer);
         }
         
@@ -934,6 +939,8 @@ namespace SimpleControls.SimpleSystemInfo
         public static SimplePrinterInfo.PrinterStatus GetPrinterStatus(string printerName)
         {
             ManagementObject printer = GetPrinterObject(printerName);
+            if (printer != null)
+                printer.Get();
             return GetPrinterStatus(printer);
         }
         /// <summary>

@@ -93,7 +93,7 @@ namespace SimpleControls.SimpleSystemInfo
 		{
 			get
 			{
-				return ProcessorInfo.Count;
+				return ProcessorInfo==null ? 0 : ProcessorInfo.Count;
 			}
 		}
 
