@@ -55,9 +55,9 @@ namespace SimpleControls.Web
             }
 
             // Keyed by ClientID, so each instance adds its own startup line, which declares a
-            // page-level script variable named after the control ID.
+            // page-level script variable named after the ClientID, unique on the page.
             manager.RegisterStartupScript(type, this.ClientID, 
-                String.Format("var {0}=new SimplePopup('{1}');", this.ID, this.ClientID), true);
+                String.Format("var {0}=new SimplePopup('{1}');", this.ClientID, this.ClientID), true);
         }
     }
 }
