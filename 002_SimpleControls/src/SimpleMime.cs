@@ -55,9 +55,8 @@ namespace SimpleControls
                 FindMimeFromData(IntPtr.Zero, null, buffer, 256, null, 0, out mimetype, 0);
                 // The string is copied into managed memory before the native buffer is freed, so
                 // the pointer must not be used after FreeCoTaskMem.
-                System.IntPtr mimeTypePtr = mimetype;
-                string mime = Marshal.PtrToStringUni(mimeTypePtr);
-                Marshal.FreeCoTaskMem(mimeTypePtr);
+                string mime = Marshal.PtrToStringUni(mimetype);
+                Marshal.FreeCoTaskMem(mimetype);
 
                 return mime;
             }

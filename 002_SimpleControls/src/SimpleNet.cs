@@ -65,8 +65,7 @@ namespace SimpleControls
             if (macAddress.Length == 12 || macAddress.Length == 17)
             {
                 MagicPacket packet = new MagicPacket(macAddress);
-                int result = packet.WakeUp();
-                return result;
+                return packet.WakeUp();
             }
             else
             {

@@ -13,7 +13,7 @@ namespace SimpleControls
     public static bool Exists(string processName)
     {
       Process[] ps;
-      ps = ps = Process.GetProcessesByName(processName);
+      ps = Process.GetProcessesByName(processName);
       return (ps != null && ps.Length > 0);
     }
 
@@ -26,7 +26,7 @@ namespace SimpleControls
         // false.
         p = Process.GetProcessById(processId);
       }
-      catch(ArgumentException ae)
+      catch(ArgumentException)
       {
       }
 
@@ -36,7 +36,7 @@ namespace SimpleControls
     public static void KillProcessesByName(string processName)
     {
       Process[] ps;
-      ps = ps = Process.GetProcessesByName(processName);
+      ps = Process.GetProcessesByName(processName);
       if(ps != null)
       {
         // A failing Kill is not caught here, so later processes in the array are not killed.
@@ -54,7 +54,7 @@ namespace SimpleControls
         if(p != null)
           p.Kill();
       }
-      catch(ArgumentException ae)
+      catch(ArgumentException)
       {
       }
     }

@@ -260,8 +260,7 @@ namespace SimpleControls.SimpleFileCrypto
         {
             // The tag is read from sourceStream first, and the stream is then passed on without
             // seeking back.
-            FileCryptoTag tag = GetTag(sourceStream);
-            int version = tag.Version;
+            GetTag(sourceStream);
 
             FileCrypto1.Decrypt(key, sourceStream, out header,
                 destStream);

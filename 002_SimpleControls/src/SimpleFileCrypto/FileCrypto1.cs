@@ -65,7 +65,7 @@ namespace SimpleControls.SimpleFileCrypto
 		{
 			// 生成文件头
 			FileCryptoTag tag=new FileCryptoTag();
-			tag.Version=1;
+			tag.Version=Version;
 			string headerKey=GetHeaderKey( tag );
 			byte[] headerBytes=EncryptHeader( headerKey, header );
 			// 输出文件头加密后字节数
