@@ -12,16 +12,16 @@ namespace SimpleControls.SimpleSort
         { }
         public override void Sort(System.Collections.IList list)
         {
-            // An empty list gives Sort1(0, -1). The difference -1 is <= 16, and Sort2's loop does
-            // not run because -1 is not greater than 0.
-            Sort1(list, 0, list.Count - 1); 
+            // An empty list gives QuickSort(0, -1). The difference -1 is <= 16, and BubbleSort's loop
+            // does not run because -1 is not greater than 0.
+            QuickSort(list, 0, list.Count - 1); 
         }
 
         /// <summary>
         /// Bubble sort over the inclusive range [low, high]. After each outer pass, the largest
         /// remaining element is at index i.
         /// </summary>
-        private void Sort2(System.Collections.IList list, int low, int high)
+        private void BubbleSort(System.Collections.IList list, int low, int high)
         {
             //Bubblesort 
             for (int i = high; i > low; i--)
@@ -39,14 +39,14 @@ namespace SimpleControls.SimpleSort
         // A recursive Quicksort method 
         //It sorts A from position fromPos to position toPos. 
         //Small ranges are handed over to the bubblesort. 
-        private void Sort1(System.Collections.IList list, int fromPos, int toPos)
+        private void QuickSort(System.Collections.IList list, int fromPos, int toPos)
         {
             int i = fromPos;
             int j = toPos;
             // j - i <= 16 means up to 17 elements, for example indexes 0..16.
             if (j - i <= 16)
             {
-                Sort2(list, i, j);
+                BubbleSort(list, i, j);
                 return;
             }
             // Taking the middle element avoids the worst case of a first-element pivot on already
@@ -79,9 +79,9 @@ namespace SimpleControls.SimpleSort
             // The parts to the left and to the right of it still have to be sorted. 
 
             //Sort from the left pointer to the old position (witch is now j): 
-            Sort1(list, fromPos, i - 1);
+            QuickSort(list, fromPos, i - 1);
             //Sort from j to the right pointer: 
-            Sort1(list, j + 1, toPos);
+            QuickSort(list, j + 1, toPos);
         } 
     } 
 }
