@@ -379,11 +379,11 @@ namespace SimpleControls
 						// 创建文件
 						if( !_overwriteDestination && File.Exists(file) )
 							throw new DestinationFileExistsException(file);
-						string path2=Path.GetFileName(file);
-						string path1=Path.GetDirectoryName( file );
-						if( path1!=string.Empty && !Directory.Exists(path1) )
-							Directory.CreateDirectory( path1 );
-						if( path2!=string.Empty )
+						string name=Path.GetFileName(file);
+						string directory=Path.GetDirectoryName( file );
+						if( directory!=string.Empty && !Directory.Exists(directory) )
+							Directory.CreateDirectory( directory );
+						if( name!=string.Empty )
 						{
 							fs=File.Create( file );
 							byte[] buf=new byte[BUF_SIZE];
