@@ -111,7 +111,6 @@ namespace SimpleControls.SimpleDatabase
 			// set.
 			DataRow dr = dtSchema.Rows[0];
 			_compositeIdentifierSeparatorPattern = SimpleUtils.IfNull(dr["CompositeIdentifierSeparatorPattern"], string.Empty) ;
-			_compositeIdentifierSeparatorPattern = SimpleUtils.IfNull(dr["CompositeIdentifierSeparatorPattern"], string.Empty) ;
 			_dataSourceProductName = SimpleUtils.IfNull(dr["DataSourceProductName"], string.Empty) ;
 			_dataSourceProductVersion = SimpleUtils.IfNull(dr["DataSourceProductVersion"], string.Empty) ;
 			// GetType on the current field value yields the enum type. The three-argument IfNull
@@ -127,10 +126,6 @@ namespace SimpleControls.SimpleDatabase
 			_parameterNameMaxLength = SimpleUtils.IfNull(dr["ParameterNameMaxLength"], 0);
 			_parameterNamePattern = SimpleUtils.IfNull(dr["ParameterNamePattern"] , string.Empty);
 			_quotedIdentifierCase = (IdentifierCase)SimpleUtils.IfNull(dr["QuotedIdentifierCase"],IdentifierCase.GetType(), IdentifierCase.Unknown);
-			_parameterNamePattern = SimpleUtils.IfNull(dr["ParameterNamePattern"] , string.Empty) ;
-			_parameterNamePattern = SimpleUtils.IfNull(dr["ParameterNamePattern"] , string.Empty) ;
-			_parameterNamePattern = SimpleUtils.IfNull(dr["ParameterNamePattern"] , string.Empty) ;
-			_parameterNamePattern = SimpleUtils.IfNull(dr["ParameterNamePattern"] , string.Empty) ;
 			_quotedIdentifierPattern = SimpleUtils.IfNull(dr["QuotedIdentifierPattern"] , string.Empty) ;
 			_statementSeparatorPattern = SimpleUtils.IfNull(dr["StatementSeparatorPattern"] , string.Empty) ;
 			_stringLiteralPattern = SimpleUtils.IfNull(dr["StringLiteralPattern"] , string.Empty) ;

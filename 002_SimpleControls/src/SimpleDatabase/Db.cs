@@ -248,13 +248,13 @@ namespace SimpleControls.SimpleDatabase
 
         public int ExecUpdate(string sql)
         {
-            int cost = -1;
+            int rowsAffected = -1;
             DbConnection cn = null;
 
             try
             {
                 cn = GetConnection();
-                cost = ExecUpdate(sql, cn);
+                rowsAffected = ExecUpdate(sql, cn);
             }
             catch (Exception ex)
             {
@@ -265,7 +265,7 @@ namespace SimpleControls.SimpleDatabase
                 this.CloseConnection(cn);
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace SimpleControls.SimpleDatabase
         /// </summary>
         public int ExecUpdate(string sql, DbConnection cn)
         {
-            int cost = -1;
+            int rowsAffected = -1;
             bool isConnected = false;
 
             if (cn.State == ConnectionState.Closed)
@@ -286,7 +286,7 @@ namespace SimpleControls.SimpleDatabase
             try
             {
                 DbCommand cm = GetCommand(cn);
-                cost = ExecUpdate(sql, cm);
+                rowsAffected = ExecUpdate(sql, cm);
             }
             catch (Exception ex)
             {
@@ -298,18 +298,18 @@ namespace SimpleControls.SimpleDatabase
                     cn.Close();
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         public int ExecUpdate(string sql, DbParameter[] p)
         {
-            int cost = -1;
+            int rowsAffected = -1;
             DbConnection cn = null;
 
             try
             {
                 cn = GetConnection();
-                cost = ExecUpdate(sql, p, cn);
+                rowsAffected = ExecUpdate(sql, p, cn);
             }
             catch (Exception ex)
             {
@@ -320,12 +320,12 @@ namespace SimpleControls.SimpleDatabase
                 this.CloseConnection(cn);
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         public int ExecUpdate(string sql, DbParameter[] p, DbConnection cn)
         {
-            int cost = -1;
+            int rowsAffected = -1;
             bool isConnected = false;
 
             if (cn.State == ConnectionState.Closed)
@@ -338,7 +338,7 @@ namespace SimpleControls.SimpleDatabase
             {
                 DbCommand cm = GetCommand(cn);
                 AddParameters(cm, p);
-                cost = ExecUpdate(sql, cm);
+                rowsAffected = ExecUpdate(sql, cm);
                 // Copies output values back only after execution, so out and return parameters are
                 // read after the call.
                 SetOutputValue(cm, p);
@@ -353,17 +353,17 @@ namespace SimpleControls.SimpleDatabase
                     cn.Close();
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         public int ExecUpdate(string sql, DbParameter[] p, DbCommand cm)
         {
-            int cost = -1;
+            int rowsAffected = -1;
 
             try
             {
                 AddParameters(cm, p);
-                cost = ExecUpdate(sql, cm);
+                rowsAffected = ExecUpdate(sql, cm);
                 SetOutputValue(cm, p);
             }
             catch (Exception ex)
@@ -371,7 +371,7 @@ namespace SimpleControls.SimpleDatabase
                 throw ex;
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         public object ExecScalar(string sql, DbCommand cm)
@@ -732,13 +732,13 @@ namespace SimpleControls.SimpleDatabase
 
         public int ExecProcedureNonQuery(string sql, DbParameter[] p)
         {
-            int cost = -1;
+            int rowsAffected = -1;
             DbConnection cn = null;
 
             try
             {
                 cn = GetConnection();
-                cost = ExecProcedureNonQuery(sql, p, cn);
+                rowsAffected = ExecProcedureNonQuery(sql, p, cn);
             }
             catch (Exception ex)
             {
@@ -749,12 +749,12 @@ namespace SimpleControls.SimpleDatabase
                 this.CloseConnection(cn);
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         public int ExecProcedureNonQuery(string sql, DbParameter[] p, DbConnection cn)
         {
-            int cost = -1;
+            int rowsAffected = -1;
             bool isConnected = false;
 
             if (cn.State == ConnectionState.Closed)
@@ -767,7 +767,7 @@ namespace SimpleControls.SimpleDatabase
             {
                 DbCommand cm = GetCommand(cn);
                 AddParameters(cm, p);
-                cost = ExecProcedureNonQuery(sql, cm);
+                rowsAffected = ExecProcedureNonQuery(sql, cm);
                 SetOutputValue(cm, p);
             }
             catch (Exception ex)
@@ -780,17 +780,17 @@ namespace SimpleControls.SimpleDatabase
                     cn.Close();
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         public int ExecProcedureNonQuery(string sql, DbParameter[] p, DbCommand cm)
         {
-            int cost = -1;
+            int rowsAffected = -1;
 
             try
             {
                 AddParameters(cm, p);
-                cost = ExecProcedureNonQuery(sql, cm);
+                rowsAffected = ExecProcedureNonQuery(sql, cm);
                 SetOutputValue(cm, p);
             }
             catch (Exception ex)
@@ -798,7 +798,7 @@ namespace SimpleControls.SimpleDatabase
                 throw ex;
             }
 
-            return cost;
+            return rowsAffected;
         }
 
         public DataTable ExecProcedure(string sql, DbCommand cm)
@@ -1038,28 +1038,28 @@ namespace SimpleControls.SimpleDatabase
                 // parameter.
                 pCloned[i] = GetParameter();
 
-                if ((DbParameter)p[i] is OracleParameter)
+                if (p[i] is OracleParameter)
                 {
-                    OracleParameter l_pSource = (DbParameter)p[i] as OracleParameter;
-                    OracleParameter l_pTarget = (DbParameter)pCloned[i] as OracleParameter;
+                    OracleParameter l_pSource = p[i] as OracleParameter;
+                    OracleParameter l_pTarget = pCloned[i] as OracleParameter;
 
                     // DbType is set before the vendor type, so the more specific vendor type wins
                     // where the two map differently.
                     l_pTarget.DbType = l_pSource.DbType;
                     l_pTarget.OracleType = l_pSource.OracleType;
                 }
-                else if ((DbParameter)p[i] is SqlParameter)
+                else if (p[i] is SqlParameter)
                 {
-                    SqlParameter l_pSource = (DbParameter)p[i] as SqlParameter;
-                    SqlParameter l_pTarget = (DbParameter)pCloned[i] as SqlParameter;
+                    SqlParameter l_pSource = p[i] as SqlParameter;
+                    SqlParameter l_pTarget = pCloned[i] as SqlParameter;
 
                     l_pTarget.DbType = l_pSource.DbType;
                     l_pTarget.SqlDbType = l_pSource.SqlDbType;
                 }
-                else if ((DbParameter)p[i] is OleDbParameter)
+                else if (p[i] is OleDbParameter)
                 {
-                    OleDbParameter l_pSource = (DbParameter)p[i] as OleDbParameter;
-                    OleDbParameter l_pTarget = (DbParameter)pCloned[i] as OleDbParameter;
+                    OleDbParameter l_pSource = p[i] as OleDbParameter;
+                    OleDbParameter l_pTarget = pCloned[i] as OleDbParameter;
 
                     l_pTarget.DbType = l_pSource.DbType;
                     l_pTarget.OleDbType = l_pSource.OleDbType;

@@ -549,7 +549,6 @@ namespace SimpleControls.SimpleDatabase
                 _cm.Parameters.Clear();
                 _cm.CommandText = sql;
                 _cm.CommandType = CommandType.Text;
-                _cm.Parameters.Clear();
 
                 _cm.ExecuteNonQuery();
             }

@@ -79,8 +79,7 @@ namespace SimpleControls.SimpleDatabase
 
         protected void GetMSSqlDatabases(DbConnection cn, DataTable databases)
         {
-            // String.Format has no placeholders here, so the query text is used unchanged.
-            string query = String.Format(@"select name,dbid from master.dbo.sysdatabases");
+            string query = @"select name,dbid from master.dbo.sysdatabases";
             DataTable dtSys = _db.ExecQuery(query, cn);
             DataRowCollection rows = dtSys.Rows;
             for (int i = 0; i < rows.Count; i++)
@@ -829,17 +828,17 @@ namespace SimpleControls.SimpleDatabase
             }
             // DataTable.Select throws on a malformed expression, so an invalid type fails here
             // rather than returning an empty result.
-            DataRow[] rows1 = tbl.Select(string.Format("keytype in ({0})", type));
+            DataRow[] keyRows = tbl.Select(string.Format("keytype in ({0})", type));
 
-            for (int i = 0; i < rows1.Length; i++)
+            for (int i = 0; i < keyRows.Length; i++)
             {
                 DataRow row = indexes.NewRow();
-                row[INDEX_OWNER] = rows1[i]["constraint_schema"];
-                row[INDEX_NAME] = rows1[i]["constraint_name"];
-                row[TABLE_OWNER] = rows1[i]["table_schema"];
-                row[TABLE_NAME] = rows1[i]["table_name"];
-                row[SEQUENCE] = rows1[i]["ordinal_position"];
-                row[COLUMN_NAME] = rows1[i]["column_name"];
+                row[INDEX_OWNER] = keyRows[i]["constraint_schema"];
+                row[INDEX_NAME] = keyRows[i]["constraint_name"];
+                row[TABLE_OWNER] = keyRows[i]["table_schema"];
+                row[TABLE_NAME] = keyRows[i]["table_name"];
+                row[SEQUENCE] = keyRows[i]["ordinal_position"];
+                row[COLUMN_NAME] = keyRows[i]["column_name"];
                 indexes.Rows.Add(row);
             }
 
@@ -998,8 +997,8 @@ namespace SimpleControls.SimpleDatabase
                         dtSys = cn.GetSchema(SCHEMA_INDEXES, new String[] { null, owner, null, null, table });
                         rows = dtSys.Rows;
                         // Start as null so the first row never matches and is always added.
-                        object pos = null;
-                        object name = null;
+                        object preSchema = null;
+                        object preName = null;
                         for (int i = 0; i < rows.Count; i++)
                         {
                             // OLE DB's Indexes schema returns one row per index column, so
@@ -1007,7 +1006,7 @@ namespace SimpleControls.SimpleDatabase
                             // row of each (INDEX_SCHEMA, INDEX_NAME) run is kept. This relies on
                             // the rows of one index arriving together; a repeat that is not
                             // adjacent gives a duplicate entry.
-                            if (!rows[i]["INDEX_SCHEMA"].Equals(pos) || !rows[i][INDEX_NAME].Equals(name))
+                            if (!rows[i]["INDEX_SCHEMA"].Equals(preSchema) || !rows[i][INDEX_NAME].Equals(preName))
                             {
                                 DataRow row = indexes.NewRow();
                                 row[INDEX_OWNER] = rows[i]["INDEX_SCHEMA"];
@@ -1015,8 +1014,8 @@ namespace SimpleControls.SimpleDatabase
                                 row[TABLE_OWNER] = rows[i]["TABLE_SCHEMA"];
                                 row[TABLE_NAME] = rows[i][TABLE_NAME];
                                 indexes.Rows.Add(row);
-                                pos = rows[i]["INDEX_SCHEMA"];
-                                name = rows[i][INDEX_NAME];
+                                preSchema = rows[i]["INDEX_SCHEMA"];
+                                preName = rows[i][INDEX_NAME];
                             }
                         }
                         break;
