@@ -1,5 +1,4 @@
 using System.Management;
-using SimpleControls.SimpleSystemInfo;
 
 namespace SimpleControls.SimpleSystemInfo
 {

@@ -1,5 +1,4 @@
 using System.Management;
-using SimpleControls.SimpleSystemInfo;
 
 namespace SimpleControls.SimpleSystemInfo
 {
@@ -49,8 +48,8 @@ namespace SimpleControls.SimpleSystemInfo
 					// the last one's serial wins.
 					if (string.IsNullOrEmpty(_serialNumber))
 					{
-						foreach (ManagementObject strProperty in MBInfo)
-							_serialNumber = SimpleUtils.IfNull(strProperty.Properties["SerialNumber"].Value, string.Empty) ;
+						foreach (ManagementObject mo in MBInfo)
+							_serialNumber = SimpleUtils.IfNull(mo.Properties["SerialNumber"].Value, string.Empty) ;
 					}
 				}
 				catch{}

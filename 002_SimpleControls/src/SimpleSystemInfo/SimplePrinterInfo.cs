@@ -303,19 +303,19 @@ namespace SimpleControls.SimpleSystemInfo
 			// "LPT1:" becomes "LPT1" to match the WMI DeviceID format. Every colon is removed, not
 			// only a trailing one.
 			string port = portName.Replace( ":", "" );
-			bool serialPort = false;
+			bool parallelPort = false;
 			
 			foreach(ManagementObject obj in objs)
 			{
 				// Comparison is case-sensitive, so "lpt1:" does not match "LPT1".
 				if(port == obj["DeviceID"].ToString())
 				{
-					serialPort = true;
+					parallelPort = true;
 					break;
 				}
 			}
 			
-			return serialPort;
+			return parallelPort;
 		}
 
 
@@ -489,18 +489,18 @@ namespace SimpleControls.SimpleSystemInfo
                     // The device instance id leads to the Enum entry, whose Device
                     // Parameters\PortName holds the USB port name, for example "USB001".
                     string subKey = string.Format(@"SYSTEM\CurrentControlSet\Enum\{0}\Device Parameters", instId);
-                    RegistryKey rkSub2 = Registry.LocalMachine.OpenSubKey(subKey);
+                    RegistryKey rkDeviceParameters = Registry.LocalMachine.OpenSubKey(subKey);
 
-                    if (rkSub2 == null)
+                    if (rkDeviceParameters == null)
                         continue;
 
-                    string portName = SimpleUtils.IfNull(rkSub2.GetValue("PortName"), string.Empty);
+                    string portName = SimpleUtils.IfNull(rkDeviceParameters.GetValue("PortName"), string.Empty);
                     if (string.IsNullOrEmpty(portName))
                     {
-                        rkSub2.Close();
+                        rkDeviceParameters.Close();
                         continue;
                     }
-                    rkSub2.Close();
+                    rkDeviceParameters.Close();
                     usbPorts.Add(portName);
                 }
                 
@@ -549,8 +549,6 @@ namespace SimpleControls.SimpleSystemInfo
 				
 			if(string.IsNullOrEmpty(GetManufacturer(printerName)))
 				return false;
-				
-			ManagementObject printer = GetPrinterObject(printerName);
 				
 			string driverName = GetPrinterDriver(printerName);
 			
@@ -871,7 +869,7 @@ namespace SimpleControls.SimpleSystemInfo
 				//Call document properties - nCopies.
 				
 				int ret = DocumentProperties(parentWindow, hPrinter, printerName,
-				printerInfo2.pDevMode, printerInfo2.pDevMode, 14);
+				printerInfo2.pDevMode, printerInfo2.pDevMode, DM_IN_BUFFER | DM_IN_PROMPT | DM_OUT_BUFFER);
 				
 				//check for cancel
 				if(ret < 0)
