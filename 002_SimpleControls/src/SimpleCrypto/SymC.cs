@@ -1,6 +1,0 @@
-using System.Security.Cryptography;
-
-
-namespace SimpleControls.SimpleCrypto
-{
-}
