@@ -202,8 +202,7 @@ namespace SimpleControls.SimpleDatabase
             catch (ArgumentException)
             {
                 Type t0 = t;
-                Type ot0 = typeof(object);
-                while (t0.BaseType != null && !t0.BaseType.Equals(ot0))
+                while (t0.BaseType != null && !t0.BaseType.Equals(typeof(object)))
                 {
                     t0 = t0.BaseType;
                 }

@@ -63,14 +63,14 @@ namespace SimpleControls.SimpleSort
 		private void DownHeap(System.Collections.IList list, int k, int n) 
 		{
 		    int j;
-		    bool done = true;
-			while (k <= n / 2 && done != false) 
+		    bool sifting = true;
+			while (k <= n / 2 && sifting) 
 			{
 				j = k + k;
 				if (j < n && (Comparer.Compare(list[j - 1], list[j]) < 0))
 						j++; 
 				if (Comparer.Compare(list[k - 1], list[j - 1]) >= 0)
-						done = false;
+						sifting = false;
 				else 
 				{
 					Swapper.Swap(list, k - 1, j - 1);
@@ -189,11 +189,11 @@ namespace SimpleControls.SimpleSort
 				{
 					for (i = 0; i < rows; i++) 
 					{
-						SortPart1(list, i * cols, (i + 1) * cols, 1, i % 2 != 0 ? false : true);
+						SortPart1(list, i * cols, (i + 1) * cols, 1, i % 2 == 0);
 					}
 					for (i = 0; i < rows; i++) 
 					{
-						SortPart2(list, i * cols, (i + 1) * cols, 1, i % 2 != 0 ? false : true);
+						SortPart2(list, i * cols, (i + 1) * cols, 1, i % 2 == 0);
 					}
 				}
 				for (i = 0; i < rows/2; i++) 
